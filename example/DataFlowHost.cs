@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using Microsoft.SqlServer.Dts.Pipeline;
@@ -85,6 +86,7 @@ namespace MapPointBatchGeocoder.Example
             }
             Component.ProcessInput(Input.ID, inputBuffer);
             Component.ProcessInput(Input.ID, new PipelineBuffer(0, true));
+            if (!outputBuffer.EndOfRowset) throw new InvalidOperationException("The component did not end its output.");
             Component.PostExecute();
 
             List<object[]> output = new List<object[]>();

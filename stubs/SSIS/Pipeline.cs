@@ -30,14 +30,13 @@ namespace Microsoft.SqlServer.Dts.Pipeline
         public IDTSVariableDispenser100 VariableDispenser { get; set; }
         public IDTSBufferManager100 BufferManager { get; set; }
 
-        // A new component gets one input and one output.
+        // A new component gets one input and one output, synchronous with that input.
         public virtual void ProvideComponentProperties()
         {
             ComponentMetaData.InputCollection.RemoveAll();
             ComponentMetaData.OutputCollection.RemoveAll();
             ComponentMetaData.CustomPropertyCollection.RemoveAll();
-            ComponentMetaData.InputCollection.New();
-            ComponentMetaData.OutputCollection.New();
+            ComponentMetaData.OutputCollection.New().SynchronousInputID = ComponentMetaData.InputCollection.New().ID;
         }
 
         public virtual DTSValidationStatus Validate()
