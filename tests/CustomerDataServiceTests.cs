@@ -10,6 +10,7 @@ using Geospatial;
 using MapPointBatchGeocoder.Example;
 using MapPointBatchGeocoder.MapPointCustomerDataServices;
 using MapPointBatchGeocoder.Properties;
+using Microsoft.SqlServer.Types;
 using Xunit;
 
 namespace MapPointBatchGeocoder.Tests
@@ -49,8 +50,9 @@ namespace MapPointBatchGeocoder.Tests
             });
 
             Assert.Equal(new[] { "1|kept|Good", "2|kept too|Imprecise", "3||Bad" }, output.Select(r => r[0] + "|" + r[4] + "|" + r[6]));
-            Assert.Equal(47.674, GeocoderTransformationTests.GeoPoint(output[0][5]).Lat.Value);
-            Assert.Equal(-122.1215, GeocoderTransformationTests.GeoPoint(output[0][5]).Long.Value);
+            SqlGeography redmond = GeocoderTransformationTests.GeoPoint(output[0][5]);
+            Assert.Equal(47.674, redmond.Lat.Value);
+            Assert.Equal(-122.1215, redmond.Long.Value);
             Assert.Equal(-122.3321, GeocoderTransformationTests.GeoPoint(output[1][5]).Long.Value);
             Assert.Null(output[2][5]);
             Assert.Contains("OnInformation: Deleting data source 'Customers'.", host.MetaData.LogMessages);
