@@ -153,6 +153,20 @@ namespace MapPointBatchGeocoder.Tests
                 Assert.Equal((string)row[6] == "Bad", GeoPoint(row[5]) == null);
             }
             Assert.Contains(host.MetaData.LogMessages, m => m.StartsWith("OnInformation: Generating stubbed geocoding data"));
+
+            // The last buffer, marked as the end of the rowset, may hold rows of its own.
+            host = NewHost(true, true, "secret");
+            host.Component.PreExecute();
+            PipelineBuffer outputBuffer = new PipelineBuffer(7);
+            host.Component.PrimeOutput(1, new[] { host.Output.ID }, new[] { outputBuffer });
+            PipelineBuffer lastBuffer = new PipelineBuffer(5, true);
+            lastBuffer.AddRow();
+            for (int i = 0; i < 5; i++) lastBuffer[i] = rows[0][i];
+            host.Component.ProcessInput(host.Input.ID, lastBuffer);
+            Assert.True(outputBuffer.EndOfRowset);
+            Assert.True(outputBuffer.NextRow());
+            Assert.Equal("first", outputBuffer[4]);
+            Assert.False(outputBuffer.NextRow());
         }
 
         [Fact]

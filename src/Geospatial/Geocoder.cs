@@ -7,6 +7,7 @@ using System.Data;
 using System.Data.SqlClient;
 using MapPointBatchGeocoder.MapPointCustomerDataServices;
 using System.Threading;
+using System.Globalization;
 
 namespace Geospatial
 {
@@ -153,9 +154,9 @@ namespace Geospatial
         {
             if (disposing)
             {
-                // The remote data source is deleted on dispose, and the wait blocks until the
-                // delete job leaves Pending or InProcess.
-                if (!useStubCode)
+                // The remote data source is deleted on the first dispose, and the wait blocks
+                // until the delete job leaves Pending or InProcess.
+                if (!useStubCode && cdsRetry != null)
                 {
                     DeleteDataSource();
                 }
@@ -328,11 +329,13 @@ namespace Geospatial
 
             string downloadFileURL = cdsRetry.GetDownloadFileURL(jobID);
             // The file is fetched outside the retry proxy, so a failure here is not retried.
-            WebClient client = new WebClient();
-            client.Credentials = credentials;
-            string returnValue = client.DownloadString(downloadFileURL);
+            using (WebClient client = new WebClient())
+            {
+                client.Credentials = credentials;
+                string returnValue = client.DownloadString(downloadFileURL);
 
-            return returnValue;
+                return returnValue;
+            }
         }
 
         /// <summary>
@@ -372,8 +375,8 @@ namespace Geospatial
                 sb.Append(originalFields[5] + ",");
                 sb.Append(originalFields[6] + ",");
                 // Random latitude in [0, 90) and longitude in [0, 180), never negative.
-                sb.Append((r.NextDouble() * 90).ToString() + ",");
-                sb.Append((r.NextDouble() * 180).ToString() + ",");
+                sb.Append((r.NextDouble() * 90).ToString(CultureInfo.InvariantCulture) + ",");
+                sb.Append((r.NextDouble() * 180).ToString(CultureInfo.InvariantCulture) + ",");
                 sb.Append(codes[r.Next(0, codes.Length)] + "\r\n");
             }
             return sb.ToString();

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlTypes;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Collections;
@@ -67,57 +68,56 @@ namespace MapPointBatchGeocoder
         // Executes once for every rowset passed into the transformation
         public override void ProcessInput(int inputID, PipelineBuffer buffer)
         {
-            // Each input buffer becomes exactly one geocode batch. Rows are never carried over
-            // from one buffer to the next.
-            if (!(buffer.EndOfRowset))
+            // Each input buffer, the one marked as the end of the rowset included, becomes exactly
+            // one geocode batch. Rows are never carried over from one buffer to the next.
+
+            // Setup a new map in which each row of the buffer
+            // can be stored as a hashtable
+            passThruRows = new Hashtable();
+
+            // First retrieve all the addresses from the buffer
+            // and execute the first batch geocode
+            while (buffer.NextRow())
             {
-                // Setup a new map in which each row of the buffer
-                // can be stored as a hashtable
-                passThruRows = new Hashtable();
+                // Remove any special characters which may have been accidentally pasted into the input column
+                string strSourceEntityID = Regex.Replace(buffer[(int)bufferInputLineageMap[SourceEntityIDColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
+                // Each of , < > ; becomes a single space, so "12,Main" becomes "12 Main".
+                // String lengths are unchanged.
+                string strSourceAddressLine = Regex.Replace(buffer[(int)bufferInputLineageMap[SourceAddressLineColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
+                string strSourcePrimaryCity = Regex.Replace(buffer[(int)bufferInputLineageMap[SourcePrimaryCityColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
+                string strSourcePostalCode = Regex.Replace(buffer[(int)bufferInputLineageMap[SourcePostalCodeColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
 
-                // First retrieve all the addresses from the buffer
-                // and execute the first batch geocode
-                while (buffer.NextRow())
+                // Loop through all the input columns and add them to the 
+                // hashtable so that we can access them on the other side
+                Hashtable htRow = new Hashtable();
+                foreach (IDTSInputColumn100 inCol in InCols)
                 {
-                    // Remove any special characters which may have been accidentally pasted into the input column
-                    string strSourceEntityID = Regex.Replace(buffer[(int)bufferInputLineageMap[SourceEntityIDColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
-                    // Each of , < > ; becomes a single space, so "12,Main" becomes "12 Main".
-                    // String lengths are unchanged.
-                    string strSourceAddressLine = Regex.Replace(buffer[(int)bufferInputLineageMap[SourceAddressLineColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
-                    string strSourcePrimaryCity = Regex.Replace(buffer[(int)bufferInputLineageMap[SourcePrimaryCityColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
-                    string strSourcePostalCode = Regex.Replace(buffer[(int)bufferInputLineageMap[SourcePostalCodeColumnName]].ToString(), REGEX_MATCH, REGEX_REPLACE);
-
-                    // Loop through all the input columns and add them to the 
-                    // hashtable so that we can access them on the other side
-                    Hashtable htRow = new Hashtable();
-                    foreach (IDTSInputColumn100 inCol in InCols)
-                    {
-                        // Every input column is copied before geocoding because the input buffer
-                        // can't be read once the batch results come back. The copies are matched
-                        // up again by EntityID.
-                        htRow.Add(inCol.Name, buffer[(int)bufferInputLineageMap[inCol.Name]]);
-                    }
-
-                    // Check for a duplicate EntityID and throw an exception if one is found
-                    if (passThruRows.ContainsKey(strSourceEntityID)) { throw new ApplicationException("Duplicate EntityID detected.  EntityID must be unique"); }
-
-                    // Add the hashtable to the main store
-                    passThruRows.Add(strSourceEntityID, htRow);
-
-                    // Add the address here
-                    geocoder.AddAddress(strSourceEntityID, strSourceAddressLine, strSourcePrimaryCity, strSourcePostalCode);
+                    // Every input column is copied before geocoding because the input buffer
+                    // can't be read once the batch results come back. The copies are matched
+                    // up again by EntityID.
+                    htRow.Add(inCol.Name, buffer[(int)bufferInputLineageMap[inCol.Name]]);
                 }
 
-                // Execute the first batch geocode (and DataReader.Read())
-                if (geocoder.AddressCount != 0) FlushCurrentBatch();  // Force out the last batch if there was no trigger to do so
-                
-                // When done, clean up the hashtable
-                passThruRows = null;
+                // Check for a duplicate EntityID and throw an exception if one is found
+                if (passThruRows.ContainsKey(strSourceEntityID)) { throw new ApplicationException("Duplicate EntityID detected.  EntityID must be unique"); }
+
+                // Add the hashtable to the main store
+                passThruRows.Add(strSourceEntityID, htRow);
+
+                // Add the address here
+                geocoder.AddAddress(strSourceEntityID, strSourceAddressLine, strSourcePrimaryCity, strSourcePostalCode);
             }
-            else
+
+            // Execute the first batch geocode (and DataReader.Read())
+            if (geocoder.AddressCount != 0) FlushCurrentBatch();  // Force out the last batch if there was no trigger to do so
+            
+            // When done, clean up the hashtable
+            passThruRows = null;
+
+            if (buffer.EndOfRowset)
             {
-                // The output is closed only after the input signals its end. Rows already written
-                // for earlier buffers stay in the output.
+                // The output is closed only after the input signals its end, once this buffer's
+                // rows are written. Rows already written for earlier buffers stay in the output.
                 outputBuffer.SetEndOfRowset();
             }
         }
@@ -187,6 +187,7 @@ namespace MapPointBatchGeocoder
             // This cast throws unless the named variable is Boolean.
             mappointUseStaging = (bool)vars[ComponentMetaData.CustomPropertyCollection[PROPERTY_NAME_MP_USESTAGING].Value].Value;
             mappointDataSourceName = vars[ComponentMetaData.CustomPropertyCollection[PROPERTY_NAME_MP_DATASOURCENAME].Value].Value.ToString().Trim();
+            vars.Unlock();
 
             // These are literal properties. Their values are read directly and must be integers.
             serviceRetryAttempts = (int)ComponentMetaData.CustomPropertyCollection[PROPERTY_NAME_SERVICE_RETRYATTEMPTS].Value;
@@ -444,9 +445,9 @@ namespace MapPointBatchGeocoder
                 return null;
 
             // Latitude comes first, then longitude; swapping them still builds a valid point, just
-            // in the wrong place. SRID 4326 is WGS 84. double.Parse uses the current culture, so
-            // the text must match that culture's decimal separator.
-            SqlGeography sqlGeography = SqlGeography.Point(double.Parse(latitude), double.Parse(longitude), MAPPOINT_SRID);
+            // in the wrong place. SRID 4326 is WGS 84. The text is parsed with the invariant culture,
+            // so its decimal separator is a period whatever the machine's culture.
+            SqlGeography sqlGeography = SqlGeography.Point(double.Parse(latitude, CultureInfo.InvariantCulture), double.Parse(longitude, CultureInfo.InvariantCulture), MAPPOINT_SRID);
             
             // Write the bytes in a stream and pass that in the constructor
             MemoryStream mstream = new MemoryStream();

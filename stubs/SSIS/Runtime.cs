@@ -67,7 +67,14 @@ namespace Microsoft.SqlServer.Dts.Runtime.Wrapper
         DT_IMAGE
     }
 
-    public class IDTSVariables100 : Variables { }
+    public class IDTSVariables100 : Variables
+    {
+        // Releases the locks: the variables can't be read through this collection any more.
+        public void Unlock()
+        {
+            items.Clear();
+        }
+    }
 
     // Hands out the variables locked since the last GetVariables.
     public class IDTSVariableDispenser100
