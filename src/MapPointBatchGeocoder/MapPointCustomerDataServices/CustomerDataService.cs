@@ -1,5 +1,3 @@
-#region l
-
 namespace MapPointBatchGeocoder.MapPointCustomerDataServices {
     using System.Web.Services;
     using System.ComponentModel;
@@ -553,4 +551,3 @@ namespace MapPointBatchGeocoder.MapPointCustomerDataServices {
         }
     }
 }
-#endregion
