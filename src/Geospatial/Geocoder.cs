@@ -300,7 +300,7 @@ namespace Geospatial
 
                 // UploadData returns the running total, which becomes the offset for the next
                 // chunk.
-                OnLogVerbose("Uploaded " + totalBytesUploaded.ToString() + " out of " + (totalBytesToUpload).ToString() + " bytes");
+                OnLogVerbose("Uploaded " + totalBytesUploaded.ToString() + " out of " + totalBytesToUpload.ToString() + " bytes");
             }
 
             // Finish the upload.
@@ -332,9 +332,7 @@ namespace Geospatial
             using (WebClient client = new WebClient())
             {
                 client.Credentials = credentials;
-                string returnValue = client.DownloadString(downloadFileURL);
-
-                return returnValue;
+                return client.DownloadString(downloadFileURL);
             }
         }
 
@@ -363,7 +361,7 @@ namespace Geospatial
             sb.Append("<encoding name='UTF-8'>\r\n");
             sb.Append(rows[0] + "\r\n");   // add header row
             // Starts at 1 to skip the header row already appended.
-            for (int i = 1; i < (rows.Length); i++)
+            for (int i = 1; i < rows.Length; i++)
             {
                 string row = rows[i];
                 string[] originalFields = row.Split(new string[] { "," }, StringSplitOptions.None);

@@ -331,7 +331,7 @@ namespace MapPointBatchGeocoder
             // called otherwise when columns are changed in the source
             foreach (IDTSInputColumn100 inCol in InCols)
             {
-                if (!(OutputColumnExists(inCol.Name)))
+                if (!OutputColumnExists(inCol.Name))
                 {
                     ReinitializeMetaData();
                     break;
@@ -339,7 +339,7 @@ namespace MapPointBatchGeocoder
             }
 
             // Check GeoPoint and MatchCode columns exist
-            if (!(OutputColumnExists(OUTPUT_COLUMN_NAME_GEOPOINT)) || !(OutputColumnExists(OUTPUT_COLUMN_NAME_MATCHCODE)))
+            if (!OutputColumnExists(OUTPUT_COLUMN_NAME_GEOPOINT) || !OutputColumnExists(OUTPUT_COLUMN_NAME_MATCHCODE))
             {
                 ReinitializeMetaData();
             }
@@ -466,8 +466,8 @@ namespace MapPointBatchGeocoder
         private void LogVerbose(string message)
         {
             // PostLogMessage takes a byte array by ref; no data bytes are sent with the message.
-            byte[] blah = null;
-            ComponentMetaData.PostLogMessage("OnInformation", ComponentMetaData.Name, message, DateTime.Now, DateTime.Now, 0, ref blah);
+            byte[] dataBytes = null;
+            ComponentMetaData.PostLogMessage("OnInformation", ComponentMetaData.Name, message, DateTime.Now, DateTime.Now, 0, ref dataBytes);
         }
 
         #endregion

@@ -15,7 +15,7 @@ namespace MapPointBatchGeocoder
         /// <summary>
         /// A single shared empty list, returned whenever the component metadata cannot be found.
         /// </summary>
-        private static StandardValuesCollection svc = new StandardValuesCollection((ICollection)new ArrayList());
+        private static StandardValuesCollection svc = new StandardValuesCollection(new ArrayList());
 
         public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
         {
