@@ -365,13 +365,13 @@ namespace Geospatial
             {
                 string row = rows[i];
                 string[] originalFields = row.Split(new string[] { "," }, StringSplitOptions.None);
-                sb.Append(originalFields[0] + ",");
-                sb.Append(originalFields[1] + ",");
-                sb.Append(originalFields[2] + ",");
-                sb.Append(originalFields[3] + ",");
-                sb.Append(originalFields[4] + ",");
-                sb.Append(originalFields[5] + ",");
-                sb.Append(originalFields[6] + ",");
+                sb.Append(originalFields[INDEX_HEADER_ENTITYID] + ",");
+                sb.Append(originalFields[INDEX_HEADER_ADDRESSLINE] + ",");
+                sb.Append(originalFields[INDEX_HEADER_PRIMARYCITY] + ",");
+                sb.Append(originalFields[INDEX_HEADER_SUBDIVISION] + ",");
+                sb.Append(originalFields[INDEX_HEADER_POSTALCODE] + ",");
+                sb.Append(originalFields[INDEX_HEADER_COUNTRYREGION] + ",");
+                sb.Append(originalFields[INDEX_HEADER_PHONE] + ",");
                 // Random latitude in [0, 90) and longitude in [0, 180), never negative.
                 sb.Append((r.NextDouble() * 90).ToString(CultureInfo.InvariantCulture) + ",");
                 sb.Append((r.NextDouble() * 180).ToString(CultureInfo.InvariantCulture) + ",");
